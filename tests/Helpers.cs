@@ -19,6 +19,29 @@ static class Helpers
     }
 
     /// <summary>
+    /// A fresh engine with the host's scenes, started at the menu.
+    /// </summary>
+    public static void Start()
+    {
+        Fresh();
+        Player.Start();
+    }
+
+    /// <summary>
+    /// Runs the host's command and fails if it was refused.
+    /// </summary>
+    public static string Run(string command)
+    {
+        string screen = Player.Run(command);
+        Assert.StartsWith("--", screen);
+        return screen;
+    }
+
+    public static T Find<T>(string name, int n = 1) => Player.Find(name, n.ToString()).GetComponent<T>();
+
+    public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+    /// <summary>
     /// Adds the component to an inactive object, sets its fields, then activates it, so Awake
     /// sees the fields as a scene would set them.
     /// </summary>
