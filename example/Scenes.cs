@@ -15,6 +15,7 @@ public static partial class Scenes
     {
         Engine.scenes["MenuScene"] = MenuScene;
         Engine.scenes["OptionsScene"] = OptionsScene;
+        Engine.scenes["MothMatchingScene"] = MothMatchingScene;
     }
 
     static void MenuScene()
@@ -121,8 +122,10 @@ public static partial class Scenes
     static Sound Sound(string name, float seconds, bool voice = false, bool loop = false, bool mothName = false) =>
         new Sound { name = name, clip = AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false), isVoice = voice, loop = loop, isMothName = mothName };
 
+    static List<Sound> Sounds(float seconds, bool voice, params string[] names) => names.Select(n => Sound(n, seconds, voice)).ToList();
+
     static SoundGroup Group(string name, float seconds, bool voice, params string[] names) =>
-        new SoundGroup { name = name, sounds = names.Select(n => Sound(n, seconds, voice)).ToList() };
+        new SoundGroup { name = name, sounds = Sounds(seconds, voice, names) };
 }
 
 /// <summary>

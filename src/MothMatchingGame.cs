@@ -604,6 +604,7 @@ public class MothMatchingGame : MonoBehaviour
         bestTurnsCount.gameObject.SetActive(true);
         bestTimeLabel.gameObject.SetActive(true);
         bestTimeCount.gameObject.SetActive(true);
+        youWonText.gameObject.SetActive(true);
         restartButton.gameObject.SetActive(true);
         menuButton.gameObject.SetActive(true);
     }
