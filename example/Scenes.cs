@@ -16,6 +16,7 @@ public static partial class Scenes
         Engine.scenes["MenuScene"] = MenuScene;
         Engine.scenes["OptionsScene"] = OptionsScene;
         Engine.scenes["MothMatchingScene"] = MothMatchingScene;
+        Engine.scenes["SortingScene"] = SortingScene;
     }
 
     static void MenuScene()

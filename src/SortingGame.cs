@@ -494,6 +494,7 @@ public class SortingGame : MonoBehaviour
     private void loseGame()
     {
         gameOver = true;
+        gameOverText.gameObject.SetActive(true);
         gameOverSound.play();
         // Items go back to the pool here. Clear runs after the loop because changing a list during
         // foreach throws.
