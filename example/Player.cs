@@ -184,7 +184,8 @@ public static class Player
         {
             shown.Add("\"" + text.text.Replace("\n", "\n" + new string(' ', depth * 2 + 4)) + "\"");
         }
-        if (go.GetComponent<Rigidbody2D>() != null)
+        // Where the mouse has to go: moving bodies, what can be dragged and what a layout places.
+        if (go.GetComponent<Rigidbody2D>() != null || go.GetComponent<IDragHandler>() != null || go.transform.parent?.GetComponent<LayoutGroup>() != null)
         {
             shown.Add("at " + go.transform.position);
         }

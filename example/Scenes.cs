@@ -17,6 +17,7 @@ public static partial class Scenes
         Engine.scenes["OptionsScene"] = OptionsScene;
         Engine.scenes["MothMatchingScene"] = MothMatchingScene;
         Engine.scenes["SortingScene"] = SortingScene;
+        Engine.scenes["MothIndexScene"] = MothIndexScene;
     }
 
     static void MenuScene()
