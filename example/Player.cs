@@ -25,7 +25,8 @@ public static class Player
     }
 
     /// <summary>
-    /// Runs one command and returns the screen after it, or one line saying why nothing was done.
+    /// Runs one command and returns the screen after it, or one line in its place: what was typed,
+    /// or why nothing was done.
     /// </summary>
     public static string Run(string line)
     {
@@ -37,13 +38,13 @@ public static class Player
         try
         {
             loaded = false;
-            string refused = Act(words[0], words.Skip(1).ToArray());
+            string instead = Act(words[0], words.Skip(1).ToArray());
             if (loaded)
             {
                 // A new scene is shown once its objects have started, as in Unity's first frame.
                 Engine.Frame();
             }
-            return refused == null ? Screen() : refused + "\n";
+            return instead == null ? Screen() : instead + "\n";
         }
         catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
         {
@@ -57,6 +58,8 @@ public static class Player
         {
             case "show":
                 return null;
+            case "type":
+                return Type(args[0], string.Join(" ", args.Skip(1)));
             case "quit":
                 Application.Quit();
                 return "";
@@ -134,6 +137,26 @@ public static class Player
         return false;
     }
 
+    /// <summary>
+    /// Hands each character to the validator as an input field would: the text so far, with the
+    /// caret at its end. The validator edits the text itself.
+    /// </summary>
+    static string Type(string kind, string typed)
+    {
+        TMP_InputValidator validator = kind == "digits" ? new TMP_DigitValidator() : kind == "phone" ? new TMP_PhoneNumberValidator() : null;
+        if (validator == null)
+        {
+            return $"unknown validator: {kind}";
+        }
+        string text = "";
+        foreach (char ch in typed)
+        {
+            int pos = text.Length;
+            validator.Validate(ref text, ref pos, ch);
+        }
+        return $"typed: \"{text}\"";
+    }
+
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
     /// <summary>
@@ -191,7 +214,7 @@ public static class Player
         }
         if (go.GetComponent<VideoPlayer>() is VideoPlayer video)
         {
-            shown.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1:0.0} of {2:0} s {3}", video.clip.name, video.time, video.clip.length, video.isPlaying ? "playing" : "stopped"));
+            shown.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1:0.0} of {2:0} s {3}", video.clip.name, video.time, video.clip.length, video.isPlaying ? "playing" : "paused"));
         }
         if (shown.Count > 0)
         {

@@ -18,6 +18,8 @@ public static partial class Scenes
         Engine.scenes["MothMatchingScene"] = MothMatchingScene;
         Engine.scenes["SortingScene"] = SortingScene;
         Engine.scenes["MothIndexScene"] = MothIndexScene;
+        Engine.scenes["WhakapapaScene"] = WhakapapaScene;
+        Engine.scenes["AcknowledgementsScene"] = AcknowledgementsScene;
     }
 
     static void MenuScene()

@@ -9,6 +9,11 @@ using static Helpers;
 public class MenuTests
 {
     [Theory]
+    [InlineData("Whakapapa", "WhakapapaScene")]
+    [InlineData("Sorting", "SortingScene")]
+    [InlineData("Pairs", "MothMatchingScene")]
+    [InlineData("Index", "MothIndexScene")]
+    [InlineData("Acknowledgements", "AcknowledgementsScene")]
     [InlineData("Options", "OptionsScene")]
     public void EachMenuButtonOpensItsScene(string button, string scene)
     {
