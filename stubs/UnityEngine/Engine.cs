@@ -395,6 +395,7 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime => 0.02f;
         public static int frameCount { get; private set; }
 
@@ -403,13 +404,14 @@ namespace UnityEngine
             frameCount++;
             deltaTime = unscaledDelta * timeScale;
             time += deltaTime;
+            unscaledDeltaTime = unscaledDelta;
             unscaledTime += unscaledDelta;
         }
 
         internal static void Reset()
         {
             timeScale = 1;
-            time = deltaTime = unscaledTime = 0;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
             frameCount = 0;
         }
     }

@@ -109,7 +109,8 @@ namespace UnityEngine.Video
     }
 
     /// <summary>
-    /// Plays its clip from the start once the scene starts, and stops at the end of the clip.
+    /// Plays its clip from the start once the scene starts, in real time as Unity's free-running
+    /// player does, and stops at the end of the clip.
     /// </summary>
     public class VideoPlayer : MonoBehaviour
     {
@@ -134,7 +135,7 @@ namespace UnityEngine.Video
             {
                 return;
             }
-            time += Time.deltaTime;
+            time += Time.unscaledDeltaTime;
             if (time >= clip.length)
             {
                 time = clip.length;
