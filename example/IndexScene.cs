@@ -20,10 +20,7 @@ public static partial class Scenes
         index.contentPanel = content.gameObject;
         index.mothImages = Sprites("Index").ToList();
 
-        // Kept under an inactive holder, so that it is never active itself, as a prefab.
-        var holder = Rect("Templates", indexCanvas, 0, 0, 0, 0);
-        holder.gameObject.SetActive(false);
-        var cardImage = Image("IndexCard", holder, null, 0, 0, 200, 200);
+        var cardImage = Image("IndexCard", Templates(indexCanvas), null, 0, 0, 200, 200);
         cardImage.gameObject.AddComponent<IndexCard>().cardImage = cardImage;
         index.indexCardPrefab = cardImage.gameObject;
 

@@ -42,13 +42,11 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A card kept under an inactive holder, so that it is never active itself, as a prefab.
+    /// A card kept as a template, whose clones each call their own Card.
     /// </summary>
     static RectTransform CardTemplate(Transform canvas)
     {
-        var holder = Rect("Templates", canvas, 0, 0, 0, 0);
-        holder.gameObject.SetActive(false);
-        var image = Image("Card", holder, SpriteNamed("card_back"), 0, 0, 150, 150);
+        var image = Image("Card", Templates(canvas), SpriteNamed("card_back"), 0, 0, 150, 150);
         var card = image.gameObject.AddComponent<Card>();
         card.cardImage = image;
         card.cardBackSprite = image.sprite;

@@ -70,6 +70,16 @@ public static partial class Scenes
         return rect;
     }
 
+    /// <summary>
+    /// An inactive holder: what is kept under it is never active itself, as a prefab.
+    /// </summary>
+    static RectTransform Templates(Transform parent)
+    {
+        var holder = Rect("Templates", parent, 0, 0, 0, 0);
+        holder.gameObject.SetActive(false);
+        return holder;
+    }
+
     static TMP_Text Text(string name, Transform parent, string text, float x, float y)
     {
         var label = Rect(name, parent, x, y, 300, 50, typeof(TMP_Text)).GetComponent<TMP_Text>();

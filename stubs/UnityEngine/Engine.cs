@@ -346,14 +346,16 @@ namespace UnityEngine
                 body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
                 body.transform.angle += body.angularVelocity * Time.deltaTime;
             }
+            // Each body's rectangle is bounded once, then every pair is compared.
+            var boxes = bodies.Where(b => b.transform is RectTransform).Select(b => (body: b, box: Bounds((RectTransform)b.transform))).ToList();
             var now = new HashSet<(Rigidbody2D, Rigidbody2D)>();
-            for (int i = 0; i < bodies.Count; i++)
+            for (int i = 0; i < boxes.Count; i++)
             {
-                for (int j = i + 1; j < bodies.Count; j++)
+                for (int j = i + 1; j < boxes.Count; j++)
                 {
-                    if (Overlap(bodies[i], bodies[j]))
+                    if (Overlap(boxes[i].box, boxes[j].box))
                     {
-                        now.Add((bodies[i], bodies[j]));
+                        now.Add((boxes[i].body, boxes[j].body));
                     }
                 }
             }
@@ -374,19 +376,15 @@ namespace UnityEngine
             }
         }
 
-        static bool Overlap(Rigidbody2D a, Rigidbody2D b)
+        static (float minX, float maxX, float minY, float maxY) Bounds(RectTransform rect)
         {
-            if (!(a.transform is RectTransform ra) || !(b.transform is RectTransform rb))
-            {
-                return false;
-            }
-            var ca = new Vector3[4];
-            var cb = new Vector3[4];
-            ra.GetWorldCorners(ca);
-            rb.GetWorldCorners(cb);
-            return ca.Min(c => c.x) < cb.Max(c => c.x) && cb.Min(c => c.x) < ca.Max(c => c.x)
-                && ca.Min(c => c.y) < cb.Max(c => c.y) && cb.Min(c => c.y) < ca.Max(c => c.y);
+            var corners = new Vector3[4];
+            rect.GetWorldCorners(corners);
+            return (corners.Min(c => c.x), corners.Max(c => c.x), corners.Min(c => c.y), corners.Max(c => c.y));
         }
+
+        static bool Overlap((float minX, float maxX, float minY, float maxY) a, (float minX, float maxX, float minY, float maxY) b) =>
+            a.minX < b.maxX && b.minX < a.maxX && a.minY < b.maxY && b.minY < a.maxY;
     }
 
     public static class Time

@@ -159,11 +159,16 @@ namespace UnityEngine
         /// <summary>
         /// Moves in local space, along the object's own rotated axes.
         /// </summary>
-        public void Translate(float x, float y, float z)
+        public void Translate(float x, float y, float z) => position += Rotate(new Vector3(x, y, z));
+
+        /// <summary>
+        /// The vector turned by this transform's rotation.
+        /// </summary>
+        internal Vector3 Rotate(Vector3 v)
         {
             float radians = angle * (float)Math.PI / 180f;
             float cos = (float)Math.Cos(radians), sin = (float)Math.Sin(radians);
-            position += new Vector3(x * cos - y * sin, x * sin + y * cos, z);
+            return new Vector3(v.x * cos - v.y * sin, v.x * sin + v.y * cos, v.z);
         }
 
         public int childCount => children.Count;
@@ -199,12 +204,9 @@ namespace UnityEngine
         {
             float w = sizeDelta.x / 2, h = sizeDelta.y / 2;
             var corners = new[] { new Vector3(-w, -h), new Vector3(-w, h), new Vector3(w, h), new Vector3(w, -h) };
-            float radians = angle * (float)Math.PI / 180f;
-            float cos = (float)Math.Cos(radians), sin = (float)Math.Sin(radians);
             for (int i = 0; i < 4; i++)
             {
-                var c = corners[i];
-                fourCornersArray[i] = position + new Vector3(c.x * cos - c.y * sin, c.x * sin + c.y * cos);
+                fourCornersArray[i] = position + Rotate(corners[i]);
             }
         }
     }
