@@ -46,6 +46,13 @@ public class Acknowledgements : MonoBehaviour
 
     public void launchMenu()
     {
+        // Time.timeScale is global and survives a scene load, so a pause must be undone before
+        // leaving.
+        if (isPaused)
+        {
+            AudioManager.instance.stopAllPaused();
+            Time.timeScale = 1;
+        }
         SceneManager.LoadScene("MenuScene");
     }
 }

@@ -85,6 +85,11 @@ public class VideoTests
         Assert.Equal((1f, true), (Time.timeScale, GameManager.instance.gameMusicSound.isPlaying()));
         Run("click Back");
         Assert.Equal("MenuScene", Scene);
+
+        Run("click Acknowledgements");
+        Run("key space");
+        Run("click Back");
+        Assert.Equal(("MenuScene", 1f, true), (Scene, Time.timeScale, GameManager.instance.gameMusicSound.isPlaying()));
     }
 
     [Fact]
