@@ -177,7 +177,9 @@ public class AudioManager : MonoBehaviour
         if (failVoiceCheck(sound)) {
             return;
         }
-        // A rejected voice returns before a source is taken, so the pool is untouched.
+        // A rejected voice returns before a source is taken, so the pool is untouched. A sound
+        // still holding a source from an earlier play gives it back first.
+        stop(sound);
         AudioSource source = getAudioSource();
         
         source.clip = sound.clip;
@@ -205,6 +207,7 @@ public class AudioManager : MonoBehaviour
         {
             return;
         }
+        stop(sound);
         AudioSource source = getAudioSource();
 
         source.clip = sound.clip;
@@ -271,6 +274,7 @@ public class AudioManager : MonoBehaviour
             else
             {
                 cachedAudioSources.Add(activeSounds[i].audioSource);
+                snd.audioSource = null;
                 activeSounds.RemoveAt(i);
             }
         }
@@ -296,8 +300,7 @@ public class AudioManager : MonoBehaviour
     {
         foreach (Sound snd in paused)
         {
-            snd.audioSource.Stop();
-            cachedAudioSources.Add(snd.audioSource);
+            stop(snd);
         }
         paused.Clear();
     }

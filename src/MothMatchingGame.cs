@@ -266,6 +266,7 @@ public class MothMatchingGame : MonoBehaviour
 
         int cardCount = 0;
         roundStartTime = -1;
+        _last10thSec = -1;
         updateTimeDisplay(0);
         {
             cardCount = gameSizeX * gameSizeY;
@@ -326,6 +327,10 @@ public class MothMatchingGame : MonoBehaviour
             bestTime = int.MaxValue;
             bestTurnsCount.text = "0";
             updateTimeDisplay(0, true);
+            bestTurnsLabel.gameObject.SetActive(false);
+            bestTurnsCount.gameObject.SetActive(false);
+            bestTimeLabel.gameObject.SetActive(false);
+            bestTimeCount.gameObject.SetActive(false);
         }
         shuffleCards();
 

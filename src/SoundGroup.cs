@@ -13,6 +13,6 @@ public class SoundGroup
         Sound primary = sounds[n];
         float vol = (volumeScale == -1f) ? primary.volume : (primary.volume * volumeScale);
 		float pitch = primary.pitch;
-        AudioManager.instance.play(sounds[n], sounds[n].volume * vol, pitch);
+        AudioManager.instance.play(sounds[n], vol, pitch);
     }
 }

@@ -87,6 +87,17 @@ public class CoreTests
         audio.stopAllPaused();
         audio.resumeAll();
         Assert.False(music.isPlaying() || effect.isPlaying());
+        Sound blip = Helpers.Sound("blip", 0.1f);
+        blip.play();
+        Helpers.Wait(0.2f);
+        audio.pauseAll();
+        // A sound that had finished by the pause gives its source up, and playing a sound again
+        // takes its earlier playback with it, so one stop silences it.
+        effect.play();
+        Assert.False(blip.isPlaying());
+        effect.play();
+        effect.stop();
+        Assert.DoesNotContain(audio.GetComponentsInChildren<AudioSource>(), s => s.isPlaying);
     }
 
     [Fact]

@@ -135,6 +135,9 @@ public class MatchingTests
         Run("click Restart");
         Assert.Null(Player.Find("YouWon"));
         Assert.Equal("2", Text("BestTurns"));
+        Run("click Bigger");
+        Assert.Null(Player.Find("BestTurns"));
+        Run("click Smaller");
         var pairs = Pairs();
         Click(pairs[0][0]);
         Click(pairs[1][0]);

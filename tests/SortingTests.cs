@@ -73,6 +73,10 @@ public class SortingTests
     public void PushingAnItemMovesItAlongTheCursorWithALouderHitForAFasterPush()
     {
         var game = Open();
+        foreach (var sound in game.mothHitSounds.sounds.Concat(game.fernHitSounds.sounds))
+        {
+            sound.volume = 0.5f;
+        }
         var item = NextItem();
         Push(item, -1, 0.2f);
         Assert.True(item.GetComponent<Rigidbody2D>().velocity.x < -2);
@@ -84,7 +88,9 @@ public class SortingTests
         Push(item, 1);
         Assert.True(item.GetComponent<Rigidbody2D>().velocity.x > 2);
         group = item.type == DroppedItem.Type.Moth ? game.mothHitSounds : game.fernHitSounds;
-        Assert.True(group.sounds.Single(s => s.isPlaying()).audioSource.volume > soft);
+        float loud = group.sounds.Single(s => s.isPlaying()).audioSource.volume;
+        // A full push plays the hit at the sound's own volume.
+        Assert.Equal((true, 0.5f), (loud > soft, loud));
     }
 
     [Fact]
@@ -160,5 +166,8 @@ public class SortingTests
         Run("click Menu");
         Assert.Equal(("MenuScene", 1f), (Scene, Time.timeScale));
         Assert.False(game.ambientLoopSound.isPlaying());
+        Run("click Sorting");
+        Run("wait 2");
+        Assert.True(GameManager.instance.gameMusicSound.isPlaying());
     }
 }
