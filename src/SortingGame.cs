@@ -132,9 +132,9 @@ public class SortingGame : MonoBehaviour
         if (GameManager.instance.useTeReo)
         {
             var allText = FindObjectsOfType(typeof(TMP_Text));
-            foreach (var text in allText)
+            foreach (TMP_Text text in allText)
             {
-                ((TMP_Text) text).text = GameManager.instance.translateToMaori(((TMP_Text) text).text);
+                text.text = GameManager.instance.translateToMaori(text.text);
             }
         }
         
