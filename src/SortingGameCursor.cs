@@ -50,8 +50,8 @@ public class SortingGameCursor : MonoBehaviour
             item.applyForce(direction);
             // Volume is (3m)^1.5 clamped to 0.1–1. A magnitude of 0.1 gives about 0.16, and 1/3 or
             // more gives full volume.
-            var sound = Mathf.Clamp(Mathf.Pow(collisionMagnitude * 3, 1.5f), 0.1f, 1f);
-            sortingGame.cursorHit(item, sound);
+            var soundScale = Mathf.Clamp(Mathf.Pow(collisionMagnitude * 3, 1.5f), 0.1f, 1f);
+            sortingGame.cursorHit(item, soundScale);
         }
     }
 }

@@ -12,7 +12,6 @@ public class SoundGroup
 
         Sound primary = sounds[n];
         float vol = (volumeScale == -1f) ? primary.volume : (primary.volume * volumeScale);
-		float pitch = primary.pitch;
-        AudioManager.instance.play(sounds[n], vol, pitch);
+        AudioManager.instance.play(primary, vol, primary.pitch);
     }
 }
